@@ -3,12 +3,8 @@ using BepInEx;
 using AIFrameworkNET.Patches;
 using AIFrameworkNET.Patches._Crusader;
 using AIFrameworkNET.Services;
-using AIFrameworkNET.Services.Config;
-using AIFrameworkNET.Services.Logging;
 using AIFrameworkNET.Services.CommandLine;
 using AIFrameworkNET.Utils;
-using AIFrameworkNET.Services.AudioCache;
-using AIFrameworkNET.Audio.FMOD;
 using UnityEngine;
 using CrusaderDE;
 

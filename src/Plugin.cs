@@ -1,5 +1,4 @@
 using BepInEx;
-using BepInEx.Configuration;
 using HarmonyLib;
 using Noesis;
 using UnityEngine;
@@ -59,7 +58,7 @@ namespace AIFrameworkNET
     private void RunManagedFramework()
     {
       NoesisUnity.InitCore();
-      Harmony.CreateAndPatchAll(typeof(Plugin).Assembly);
+      new Harmony(MyPluginInfo.PLUGIN_GUID).PatchAll(typeof(Plugin).Assembly);
     }
 
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)

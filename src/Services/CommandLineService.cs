@@ -1,9 +1,11 @@
 using System;
 using System.Linq;
 
+using AIFrameworkNET.Services.CommandLine;
+
 namespace AIFrameworkNET.Services;
 
-internal sealed class CommandLineService
+internal sealed class CommandLineService : ICommandLineService
 {
     private const string COMMAND_CLEAN = "+clean";
     private const string COMMAND_EXPORT = "+export";

@@ -15,7 +15,7 @@ internal sealed class VersionService
     /// <summary>
     /// Relative path, resolved against the current working directory.
     /// </summary>
-    private const string ADDRESS_TABLE = "Stronghold Crusader Definitive Edition_Data\\StreamingAssets\\AddressTable.json";
+    private const string ADDRESS_TABLE = "Stronghold Crusader Definitive Edition_Data/StreamingAssets/AddressTable.json";
 
     private readonly ManualLogSource _logger;
 

@@ -5,9 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection.Emit;
 using System.Threading;
-using AIFrameworkNET.Enums;
 using AIFrameworkNET.Services;
-using AIFrameworkNET.Services.Config;
 using AIFrameworkNET.Utils;
 using HarmonyLib;
 

@@ -1,6 +1,5 @@
 // ReSharper disable InconsistentNaming
 // ReSharper disable UnusedMember.Global
-using AIFrameworkNET.Services.Config;
 using CrusaderDE;
 using HarmonyLib;
 

@@ -105,7 +105,7 @@ namespace AIFrameworkNET.Patches._Crusader
         private static string GetCoopTrail1Path()
         {
             // This is a relative path, so it resolves against the working directory.
-            return "Stronghold Crusader Definitive Edition_Data\\StreamingAssets\\Trails\\coop1.json";
+            return "Stronghold Crusader Definitive Edition_Data/StreamingAssets/Trails/coop1.json";
         }
 
         [HarmonyTranspiler]

@@ -4,7 +4,7 @@
 using AIFrameworkNET.Services;
 using AIFrameworkNET.Services.CommandLine;
 using AIFrameworkNET.Unity.Asset.Texture.Importer;
-using AIFrameworkNET.Unity.YamlSerialization;
+using static AIFrameworkNET.Unity.YamlSerialization;
 using AIFrameworkNET.Utils;
 using HarmonyLib;
 using System.Collections;
@@ -39,6 +39,8 @@ namespace AIFrameworkNET.Patches._Crusader
             return true; //Execute original method
         }
 
+        [HarmonyPostfix]
+        [HarmonyPatch(nameof(spriteLoader.loadSprites), typeof(string), typeof(bool), typeof(bool))]
         public static void LoadSprites_Prefix(spriteLoader __instance, ref IEnumerator __result, string path, bool makeMask, bool foliage)
         {
             __result = LoadSpriteWrapped(__instance, __result, path, makeMask, foliage);
@@ -172,14 +174,14 @@ namespace AIFrameworkNET.Patches._Crusader
         private static string GetSpriteAtlasTexturePath(string path)
         {
             // For example, "Sprites/AllTileSprites" maps to
-            // StreamingAssets\Sprites/AllTileSprites.png.
-            return Path.Combine("Stronghold Crusader Definitive Edition_Data\\StreamingAssets\\", path + ".png");
+            // StreamingAssets/Sprites/AllTileSprites.png.
+            return Path.Combine("Stronghold Crusader Definitive Edition_Data/StreamingAssets/", path + ".png");
         }
 
         private static string GetSpriteAtlasMetaPath(string path)
         {
             // The meta file sits beside the PNG with the same base name, for example
-            // ...\Sprites\AllTileSprites.meta.
+            // .../Sprites/AllTileSprites.meta.
             return Path.Combine(Path.GetDirectoryName(GetSpriteAtlasTexturePath(path)), Path.GetFileNameWithoutExtension(path) + ".meta");
         }
     }

@@ -18,9 +18,9 @@ namespace AIFrameworkNET.Services.GUI;
 /// </summary>
 internal sealed class GuiService
 {
-    public const string GuiExportDirectory = "Stronghold Crusader Definitive Edition_Data\\StreamingAssets\\GUI\\";
-    private const string AtlasExportDirectory = "Stronghold Crusader Definitive Edition_Data\\StreamingAssets\\GUI\\Sprites\\";
-    private const string ImageExportDirectory = "Stronghold Crusader Definitive Edition_Data\\StreamingAssets\\GUI\\Images\\";
+    public const string GuiExportDirectory = "Stronghold Crusader Definitive Edition_Data/StreamingAssets/GUI/";
+    private const string AtlasExportDirectory = "Stronghold Crusader Definitive Edition_Data/StreamingAssets/GUI/Sprites/";
+    private const string ImageExportDirectory = "Stronghold Crusader Definitive Edition_Data/StreamingAssets/GUI/Images/";
     private const string SpriteDirectory = "Assets/GUI/Sprites/";
     private const string ImageDirectory = "Assets/GUI/Images/";
     private const string CustomDirectory = "Assets/GUI/Custom/";
@@ -192,7 +192,7 @@ internal sealed class GuiService
     }
 
     /// <summary>
-    /// Example: base "...\GUI\Xaml\" and file "...\GUI\Xaml\Assets\GUI\Custom\Menu.xaml" give
+    /// Example: base ".../GUI/Xaml/" and file ".../GUI/Xaml/Assets/GUI/Custom/Menu.xaml" give
     /// "Assets/GUI/Custom/Menu.xaml". The base must end with a separator. Otherwise its last
     /// segment is treated as a file and "Xaml/" appears in the result.
     /// </summary>

@@ -8,7 +8,7 @@ namespace AIFrameworkNET.Services.GUI;
 /// </summary>
 internal sealed class XamlDatabase
 {
-    public const string XamlExportDirectory = "Stronghold Crusader Definitive Edition_Data\\StreamingAssets\\GUI\\Xaml\\";
+    public const string XamlExportDirectory = "Stronghold Crusader Definitive Edition_Data/StreamingAssets/GUI/Xaml/";
 
     private readonly Dictionary<string, byte[]> _content = new();
 

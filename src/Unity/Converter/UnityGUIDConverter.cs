@@ -33,20 +33,21 @@ namespace AIFrameworkNET.Unity.Converter
 
     private UnityGUID FromString(string guidString)
     {
-      var data0 = FromStringToUInt32(guidString.AsSpan(0, 4));
-      var data1 = FromStringToUInt32(guidString.AsSpan(4, 4));
-      var data2 = FromStringToUInt32(guidString.AsSpan(8, 4));
-      var data3 = FromStringToUInt32(guidString.AsSpan(12, 4));
+      var data0 = FromStringToUInt32(guidString.AsSpan(0, 8));
+      var data1 = FromStringToUInt32(guidString.AsSpan(8, 8));
+      var data2 = FromStringToUInt32(guidString.AsSpan(16, 8));
+      var data3 = FromStringToUInt32(guidString.AsSpan(24, 8));
       return new UnityGUID(data0, data1, data2, data3);
     }
 
     private uint FromStringToUInt32(ReadOnlySpan<char> value)
     {
-      var b0 = HexCharToByte(value[0]);
-      var b1 = HexCharToByte(value[1]);
-      var b2 = HexCharToByte(value[2]);
-      var b3 = HexCharToByte(value[3]);
-      return (uint)b3 << 16 | (uint)b2 << 24 | (uint)b1 | (uint)b0 << 8;
+      // Each byte is two characters, its low nibble first, as Append writes them.
+      var b0 = HexCharToByte(value[0]) | HexCharToByte(value[1]) << 4;
+      var b1 = HexCharToByte(value[2]) | HexCharToByte(value[3]) << 4;
+      var b2 = HexCharToByte(value[4]) | HexCharToByte(value[5]) << 4;
+      var b3 = HexCharToByte(value[6]) | HexCharToByte(value[7]) << 4;
+      return (uint)b3 << 24 | (uint)b2 << 16 | (uint)b1 << 8 | (uint)b0;
     }
 
     private byte HexCharToByte(char character)
