@@ -77,7 +77,7 @@ public class NoesisXaml : ScriptableObject
 
   public string uri;
   public byte[] content;
-  public Texture[] textures;
+  public Texture[] textures = Array.Empty<Texture>();
   public Xaml[] xamls;
 }
 
@@ -135,7 +135,6 @@ public class NoesisSettings : ScriptableObject
     var xaml = CreateInstance<NoesisXaml>();
     xaml.uri = uri;
     xaml.content = Encoding.UTF8.GetBytes($"<ResourceDictionary {Namespaces}>{entries}</ResourceDictionary>");
-    xaml.textures = Array.Empty<NoesisXaml.Texture>();
     return xaml;
   }
 }
