@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Xunit;
 
 namespace AIFrameworkNET.Tests;
@@ -25,10 +26,12 @@ internal sealed class GameFolder : IDisposable
 
     public string File(string relativePath) => System.IO.Path.Combine(Path, relativePath);
 
-    public void Write(string relativePath, string content)
+    public void Write(string relativePath, string content) => Write(relativePath, Encoding.UTF8.GetBytes(content));
+
+    public void Write(string relativePath, byte[] content)
     {
         Directory.CreateDirectory(System.IO.Path.GetDirectoryName(File(relativePath))!);
-        System.IO.File.WriteAllText(File(relativePath), content);
+        System.IO.File.WriteAllBytes(File(relativePath), content);
     }
 
     public string Read(string relativePath) => System.IO.File.ReadAllText(File(relativePath));
@@ -58,6 +61,8 @@ internal sealed class GameFolder : IDisposable
         process.WaitForExit();
         return (process.ExitCode, output + error.Result);
     }
+
+    public static int Count(string text, string part) => text.Split(new[] { part }, StringSplitOptions.None).Length - 1;
 
     public void Dispose() => Directory.Delete(Path, true);
 

@@ -36,7 +36,7 @@ public class PatchTests
 
         Assert.Equal(new[] { "1000", "1000", "1000", "900", "800", "700", "600", "500", "450" },
                      Speeds(output).Skip(1).Take(9).Select(line => line.Split(' ', ',')[2]));
-        Assert.Single(output.Split(new[] { "On screen: S_A_SPEED_UP 1000" }, StringSplitOptions.None).Skip(1));
+        Assert.Equal(1, GameFolder.Count(output, "On screen: S_A_SPEED_UP 1000"));
 
         game.Write("settings.ini", "Settings_GameSpeed=12");
         Assert.Equal(new[] { "17", "22", "27", "22", "17", "12", "10", "10", "10" },
