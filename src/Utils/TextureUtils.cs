@@ -10,7 +10,7 @@ namespace AIFrameworkNET.Utils
       var directory = Path.GetDirectoryName(path);
       // Missing parent folders are created so the write does not fail. An existing file is
       // overwritten.
-      if (!Directory.Exists(directory))
+      if (directory != string.Empty && !Directory.Exists(directory))
       {
         Directory.CreateDirectory(directory);
       }
@@ -28,6 +28,7 @@ namespace AIFrameworkNET.Utils
       if (!texture.LoadImage(pngData))
       {
         ServiceLocator.Instance.Logger.LogWarning($"Failed to load texture data at {path}");
+        GameObject.Destroy(texture);
         return null;
       }
       

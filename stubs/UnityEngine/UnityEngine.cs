@@ -70,7 +70,7 @@ namespace UnityEngine
     public static T CreateInstance<T>() where T : ScriptableObject => Activator.CreateInstance<T>();
   }
 
-  public enum TextureFormat { RGB24 }
+  public enum TextureFormat { RGBA32 }
 
   public enum RenderTextureFormat { Default }
 

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Xunit;
 
@@ -97,6 +98,20 @@ public class PatchTests
         Assert.Contains("Starting a skirmish with a human" + Environment.NewLine + "Engine registers player Player at slot 0" + Environment.NewLine + "Starting a skirmish of AIs", output);
         Assert.Contains("Starting a skirmish of AIs" + Environment.NewLine + "Engine registers player Observer at slot 0", output);
         Assert.Contains("Starting a coop game of AIs" + Environment.NewLine + "Game speed", output);
+    }
+
+    [Fact]
+    public void Multiplayer_WithoutTheCoopTrailFileOrWithMoreMissionsStillShowsTheTrail()
+    {
+        using var game = new GameFolder();
+        game.Run("+export");
+        File.Delete(game.File(GameFolder.StreamingAssets + "Trails/coop1.json"));
+        Assert.Contains("Coop mission Coop 1: AIs 1,2", game.Run());
+
+        game.Write(GameFolder.StreamingAssets + "Trails/coop1.json",
+                   "{ \"Missions\": [ { \"MapName\": \"A\" }, { \"MapName\": \"B\" }, { \"MapName\": \"C\" }, { \"MapName\": \"D\" } ] }");
+        var output = game.Run();
+        Assert.Contains("Coop mission C: AIs , spawns , teams , AIVs " + Environment.NewLine + "Skirmish AI types: 24", output);
     }
 
     [Fact]

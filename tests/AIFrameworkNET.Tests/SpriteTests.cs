@@ -4,6 +4,7 @@ using System.Linq;
 using AIFrameworkNET.Unity;
 using AIFrameworkNET.Unity.Asset;
 using AIFrameworkNET.Unity.Asset.Texture.Importer;
+using AIFrameworkNET.Utils;
 using Xunit;
 
 namespace AIFrameworkNET.Tests;
@@ -54,6 +55,16 @@ public class SpriteTests
         Assert.Contains("Skip sprites loading." + Environment.NewLine + "Sprites loaded: True", output);
         Assert.DoesNotContain("Atlas Sprites/", output);
         Assert.False(File.Exists(game.File(Atlas + ".png")));
+    }
+
+    [Fact]
+    public void SaveTexture_ToABareFileNameWritesItInTheWorkingFolder()
+    {
+        var path = $"{Guid.NewGuid():N}.png";
+        TextureUtils.SaveTextureToFile(new UnityEngine.Texture2D(2, 2), path);
+
+        Assert.True(File.Exists(path));
+        File.Delete(path);
     }
 
     [Fact]

@@ -83,12 +83,13 @@ namespace AIFrameworkNET.Patches._Crusader
         private static void ImportCoopTrail(FRONT_Multiplayer.CoopMissionSetupData[] CoopTrail1)
         {
             string path = GetCoopTrail1Path();
+            if (!File.Exists(path)) return;
             using (Stream stream = File.OpenRead(path))
             {
                 CooperationTrail trail = JsonSerializer.Deserialize<CooperationTrail>(stream);
-                // Entries are matched by index. A file with more missions than CoopTrail1 throws,
+                // Entries are matched by index. Missions past the end of CoopTrail1 are ignored,
                 // and a file with fewer leaves the later entries as they were.
-                for (int i = 0; i < trail.Missions.Length; i++)
+                for (int i = 0; i < trail.Missions.Length && i < CoopTrail1.Length; i++)
                 {
                     CooperationMission mission = trail.Missions[i];
                     var cptMission = CoopTrail1[i];
@@ -117,7 +118,7 @@ namespace AIFrameworkNET.Patches._Crusader
             {
                 // 24 still fits an sbyte, so the short opcode form is kept.
                 if (instruction.opcode == OpCodes.Ldc_I4_S && (sbyte)instruction.operand == 19)
-                    yield return new CodeInstruction(OpCodes.Ldc_I4_S, 24);
+                    yield return new CodeInstruction(OpCodes.Ldc_I4_S, (sbyte)24);
                 else
                     yield return instruction;
             }

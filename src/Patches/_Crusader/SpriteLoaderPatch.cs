@@ -77,7 +77,7 @@ namespace AIFrameworkNET.Patches._Crusader
         }
 
         /// <summary>
-        /// The copy goes through the GPU. RGB24 drops alpha, and there are no mipmaps.
+        /// The copy goes through the GPU. RGBA32 keeps alpha, and there are no mipmaps.
         /// </summary>
         public static Texture2D CopyTextureToReadable(Texture2D texture)
         {
@@ -91,7 +91,7 @@ namespace AIFrameworkNET.Patches._Crusader
             Graphics.Blit(texture, tmp);
 
             // Create a new Texture2D
-            Texture2D resultTexture = new Texture2D(texture.width, texture.height, TextureFormat.RGB24, false);
+            Texture2D resultTexture = new Texture2D(texture.width, texture.height, TextureFormat.RGBA32, false);
 
             // Read the pixels from the RenderTexture into the new Texture2D
             resultTexture.ReadPixels(new Rect(0, 0, tmp.width, tmp.height), 0, 0);
@@ -145,7 +145,9 @@ namespace AIFrameworkNET.Patches._Crusader
         private static void ImportSpriteAtlas(string path)
         {
             // A meta file is only read when the atlas PNG exists.
-            if (ImportSpriteAtlasTexture(path) == null) return;
+            Texture2D texture = ImportSpriteAtlasTexture(path);
+            if (texture == null) return;
+            GameObject.Destroy(texture);
             TextureImporterMeta meta = ImportSpriteAtlasMeta(path);
             if (meta == null)
             {
