@@ -16,21 +16,21 @@ internal static class AIVLoaderPatch
     public static void AIVLoaderStatic_Postfix()
     {
         ServiceLocator.Instance.Logger.LogDebug("AIVLoader static constructor");
-        PatchStaticConstructor();
+        SetCustomAIVs();
     }
 
     [HarmonyPrefix]
     [HarmonyPatch(nameof(AIVLoader.LoadAIVs))]
     public static void LoadAIVs_Prefix()
     {
-        PatchStaticConstructor();
+        SetCustomAIVs();
     }
 
     /// <summary>
     /// Rows 20 to 24 get eight file names each, for example "canary1.aivjson" to "canary8.aivjson"
     /// in row 20. The table needs at least 25 rows and 8 columns.
     /// </summary>
-    private static void PatchStaticConstructor()
+    private static void SetCustomAIVs()
     {
         for (var i = 0; i < 8; i++)
         {

@@ -64,14 +64,14 @@ namespace AIFrameworkNET.Patches._Crusader
 
         private static int GetIncrementValue(int currentSpeed)
         {
-            return _increments[GetIncrementPower(currentSpeed)];
+            return _increments[GetIncrementIndex(currentSpeed)];
         }
 
         /// <summary>
         /// This returns the index of the first threshold above the speed. For example, 150 gives 1
         /// (step 20), and 500 gives 3 (step 100).
         /// </summary>
-        private static int GetIncrementPower(int currentSpeed)
+        private static int GetIncrementIndex(int currentSpeed)
         {
             for (int i = 0; i < _incrementThresholds.Length; i++)
             {
@@ -105,7 +105,7 @@ namespace AIFrameworkNET.Patches._Crusader
 
         private static int GetDecrementValue(int currentSpeed)
         {
-            return _increments[GetDecrementPower(currentSpeed)];
+            return _increments[GetDecrementIndex(currentSpeed)];
         }
 
         /// <summary>
@@ -113,7 +113,7 @@ namespace AIFrameworkNET.Patches._Crusader
         /// makes a decrease retrace an increase: 180 goes up by 20 to 200, and 200 goes down by 20
         /// to 180, not by 50.
         /// </summary>
-        private static int GetDecrementPower(int currentSpeed)
+        private static int GetDecrementIndex(int currentSpeed)
         {
             for (int i = _incrementThresholds.Length - 1; i >= 0; i--)
             {

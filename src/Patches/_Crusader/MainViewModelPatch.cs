@@ -34,7 +34,7 @@ namespace AIFrameworkNET.Patches._Crusader
 
         [HarmonyPostfix]
         [HarmonyPatch(nameof(MainViewModel.setUpObservableCollections))]
-        public static void LoadXaml_Postfix(MainViewModel __instance)
+        public static void SetUpObservableCollections_Postfix(MainViewModel __instance)
         {
             // Every new-AI-lord marker is hidden once the collections exist.
             for (int i = 0; i < __instance.NewAILordVisible.Count; i++)

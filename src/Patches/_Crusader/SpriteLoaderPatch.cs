@@ -41,7 +41,7 @@ namespace AIFrameworkNET.Patches._Crusader
 
         [HarmonyPostfix]
         [HarmonyPatch(nameof(spriteLoader.loadSprites), typeof(string), typeof(bool), typeof(bool))]
-        public static void LoadSprites_Prefix(spriteLoader __instance, ref IEnumerator __result, string path, bool makeMask, bool foliage)
+        public static void LoadSprites_Postfix(spriteLoader __instance, ref IEnumerator __result, string path, bool makeMask, bool foliage)
         {
             __result = LoadSpriteWrapped(__instance, __result, path, makeMask, foliage);
         }
