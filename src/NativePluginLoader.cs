@@ -27,14 +27,14 @@ namespace AIFrameworkNET
     {
       // The path is relative, so Windows resolves it through its DLL search rules. A missing
       // library returns false instead of throwing.
-      var libraryHandler = LoadLibrary("Stronghold Crusader Definitive Edition_Data\\Plugins\\x86_64\\CrusaderDE.dll");
-      if (libraryHandler == IntPtr.Zero)
+      var libraryHandle = LoadLibrary("Stronghold Crusader Definitive Edition_Data\\Plugins\\x86_64\\CrusaderDE.dll");
+      if (libraryHandle == IntPtr.Zero)
       {
         _logger.LogWarning("Unable to load CrusaderDE library.");
         return false;
       }
       
-      _logger.LogInfo($"Successfully loaded CrusaderDE library 0x{libraryHandler.ToInt64():X8}.");
+      _logger.LogInfo($"Successfully loaded CrusaderDE library 0x{libraryHandle.ToInt64():X8}.");
       return true;
     }
 
@@ -52,14 +52,14 @@ namespace AIFrameworkNET
       var pluginPaths = Directory.EnumerateFiles(pluginDirectoryPath);
       foreach (var pluginPath in pluginPaths)
       {
-        var libraryHandler = LoadLibrary(pluginPath);
-        if (libraryHandler == IntPtr.Zero)
+        var libraryHandle = LoadLibrary(pluginPath);
+        if (libraryHandle == IntPtr.Zero)
         {
           _logger.LogWarning($"Unable to load native plugin {pluginPath}");
           continue;
         }
 
-        _logger.LogInfo($"Successfully loaded native plugin 0x{libraryHandler.ToInt64():X8} '{pluginPath}'");
+        _logger.LogInfo($"Successfully loaded native plugin 0x{libraryHandle.ToInt64():X8} '{pluginPath}'");
       }
     }
 

@@ -130,19 +130,19 @@ internal sealed class GuiService
     /// </summary>
     private IReadOnlyList<string> GetCustomXamls()
     {
-        var xamlSpriteDirectory = Path.Combine(XamlDatabase.XamlExportDirectory, CustomDirectory);
-        if (Directory.Exists(xamlSpriteDirectory) == false)
+        var xamlCustomDirectory = Path.Combine(XamlDatabase.XamlExportDirectory, CustomDirectory);
+        if (Directory.Exists(xamlCustomDirectory) == false)
         {
             return Array.Empty<string>();
         }
 
-        var xamlSpritePaths = Directory.GetFiles(xamlSpriteDirectory, "*.xaml");
-        if (xamlSpritePaths.Length == 0)
+        var xamlCustomPaths = Directory.GetFiles(xamlCustomDirectory, "*.xaml");
+        if (xamlCustomPaths.Length == 0)
         {
             return Array.Empty<string>();
         }
 
-        return xamlSpritePaths;
+        return xamlCustomPaths;
     }
 
     /// <summary>
@@ -158,9 +158,9 @@ internal sealed class GuiService
 
     private void ImportXamls(ResourcesXaml customResources, IEnumerable<string> xamlFilePaths)
     {
-        foreach (var xamlSpritePath in xamlFilePaths)
+        foreach (var xamlFilePath in xamlFilePaths)
         {
-            var xaml = ImportXaml(xamlSpritePath);
+            var xaml = ImportXaml(xamlFilePath);
             if (xaml == null)
             {
                 continue;
@@ -181,14 +181,14 @@ internal sealed class GuiService
     {
         var xamlFilename = Path.GetFileNameWithoutExtension(xamlFilePath);
         var relativeXamlPath = GetRelativeXamlUri(xamlFilePath);
-        var atlasXaml = ScriptableObject.CreateInstance<NoesisXaml>();
-        atlasXaml.name = xamlFilename;
-        atlasXaml.uri = relativeXamlPath;
-        atlasXaml.content = LoadXamlContent(relativeXamlPath);
+        var xaml = ScriptableObject.CreateInstance<NoesisXaml>();
+        xaml.name = xamlFilename;
+        xaml.uri = relativeXamlPath;
+        xaml.content = LoadXamlContent(relativeXamlPath);
 
-        _logger.LogInfo($"Xaml {atlasXaml.uri} imported.");
+        _logger.LogInfo($"Xaml {xaml.uri} imported.");
 
-        return atlasXaml;
+        return xaml;
     }
 
     /// <summary>
