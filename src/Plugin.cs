@@ -9,7 +9,7 @@ namespace AIFrameworkNET
   /// <summary>
   /// This is the BepInEx entry point. Awake runs once when BepInEx loads the plugin.
   /// </summary>
-  [BepInPlugin("AIFrameworkNET", "AIFramework", "1.13.0")]
+  [BepInPlugin(MyPluginInfo.PLUGIN_GUID, MyPluginInfo.PLUGIN_NAME, MyPluginInfo.PLUGIN_VERSION)]
   public sealed class Plugin : BaseUnityPlugin
   {
     public void Awake()

@@ -11,7 +11,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
-using Math = AIFrameworkNET.Unity.Asset.Math;
 
 namespace AIFrameworkNET.Patches._Crusader
 {
@@ -133,7 +132,7 @@ namespace AIFrameworkNET.Patches._Crusader
                 SpriteMetaData meta = new SpriteMetaData();
                 meta.Name = sprite.name;
                 // textureRect is the sprite's pixel rectangle inside the atlas.
-                meta.Rect = (Math.RectF)sprite.textureRect;
+                meta.Rect = sprite.textureRect;
                 // Unity instance IDs are per session and differ between runs.
                 meta.InternalID = sprite.GetInstanceID();
                 metaData.Add(meta);

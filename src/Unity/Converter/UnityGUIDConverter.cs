@@ -86,10 +86,10 @@ namespace AIFrameworkNET.Unity.Converter
     {
       // Bytes go out least significant first, and each byte's two nibbles are swapped before
       // lookup: a low byte of 0x12 looks up entry 0x21.
-      sb.Append(StringBuilderExtensions.ByteHexRepresentations[(int)value << 4 & 0xF0 | (int)value >>> 4 & 0xF]);
-      sb.Append(StringBuilderExtensions.ByteHexRepresentations[(int)value >>> 4 & 0xF0 | (int)value >>> 12 & 0xF]);
-      sb.Append(StringBuilderExtensions.ByteHexRepresentations[(int)value >>> 12 & 0xF0 | (int)value >>> 20 & 0xF]);
-      sb.Append(StringBuilderExtensions.ByteHexRepresentations[(int)value >>> 20 & 0xF0 | (int)value >>> 28 & 0xF]);
+      sb.Append(StringBuilderExtensions.ByteHexRepresentations[value << 4 & 0xF0 | value >> 4 & 0xF]);
+      sb.Append(StringBuilderExtensions.ByteHexRepresentations[value >> 4 & 0xF0 | value >> 12 & 0xF]);
+      sb.Append(StringBuilderExtensions.ByteHexRepresentations[value >> 12 & 0xF0 | value >> 20 & 0xF]);
+      sb.Append(StringBuilderExtensions.ByteHexRepresentations[value >> 20 & 0xF0 | value >> 28 & 0xF]);
     }
   }
 }

@@ -13,8 +13,7 @@ namespace AIFrameworkNET.Utils.Extension
     public static uint ToUInt32(float value)
     {
       // Copies the float's bits without numeric conversion: 1.0f gives 0x3F800000.
-      FloatUIntUnion union;
-      union = new FloatUIntUnion();
+      var union = new FloatUIntUnion();
       union.Float = value;
       return union.Int;
     }
@@ -28,8 +27,7 @@ namespace AIFrameworkNET.Utils.Extension
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static float ToSingle(uint value)
     {
-      FloatUIntUnion union;
-      union = new FloatUIntUnion();
+      var union = new FloatUIntUnion();
       union.Int = value;
       return union.Float;
     }
@@ -46,7 +44,7 @@ namespace AIFrameworkNET.Utils.Extension
       // Writes little-endian, low byte first: 0x1234 writes 0x34 then 0x12. The buffer needs two
       // bytes from offset.
       buffer[offset] = (byte)value;
-      buffer[offset + 1] = (byte)((int)value >> 8);
+      buffer[offset + 1] = (byte)(value >> 8);
     }
 
     public static void GetBytes(uint value, byte[] buffer, int offset)
@@ -67,7 +65,7 @@ namespace AIFrameworkNET.Utils.Extension
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
     public static ushort Swap(ushort value)
     {
-      return (ushort)((uint)value >> 8 | (uint)value << 8);
+      return (ushort)(value >> 8 | value << 8);
     }
 
     [MethodImpl(MethodImplOptions.AggressiveInlining)]
